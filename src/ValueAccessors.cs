@@ -1,0 +1,338 @@
+using System;
+
+public partial class ValueAccessors
+{
+    // Bitwise exclusive or
+
+    private Operand Xor(Operand f, Operand s)
+    {
+        switch (ResolveBinaryTypeCode(f, s))
+        {
+            case TypeCode.Int32:
+                {
+                    var a = f.ToInt322();
+                    var b = s.ToInt322();
+
+                    var r = a ^ b;
+                    return new Int32Value(r);
+                }
+            case TypeCode.Int64:
+                {
+                    var a = f.ToInt642();
+                    var b = s.ToInt642();
+
+                    var r = a ^ b;
+                    return new Int64Value(r);
+                }
+            case TypeCode.Single:
+                {
+                    // The result depends on process bitness: a 32-bit process yields NaN, a 64-bit
+                    // one yields 0. No bitwise operation runs on floating-point operands.
+                    var r = IntPtr.Size == 4 ? float.NaN : 0f;
+                    return new FloatValue(r);
+                }
+            case TypeCode.Double:
+                {
+                    var r = IntPtr.Size == 4 ? double.NaN : 0d;
+                    return new DoubleValue(r);
+                }
+            // Any type other than these four throws. The same rule holds in Or and And.
+            default:
+                throw new InvalidOperationException();
+        }
+    }
+
+    // Bitwise or
+
+    private Operand Or(Operand f, Operand s)
+    {
+        switch (ResolveBinaryTypeCode(f, s))
+        {
+            case TypeCode.Int32:
+                {
+                    var a = f.ToInt322();
+                    var b = s.ToInt322();
+
+                    var r = a | b;
+                    return new Int32Value(r);
+                }
+            case TypeCode.Int64:
+                {
+                    var a = f.ToInt642();
+                    var b = s.ToInt642();
+
+                    var r = a | b;
+                    return new Int64Value(r);
+                }
+            case TypeCode.Single:
+                {
+                    var r = IntPtr.Size == 4 ? float.NaN : 0f;
+                    return new FloatValue(r);
+                }
+            case TypeCode.Double:
+                {
+                    var r = IntPtr.Size == 4 ? double.NaN : 0d;
+                    return new DoubleValue(r);
+                }
+            default:
+                throw new InvalidOperationException();
+        }
+    }
+
+    private Operand And(Operand f, Operand s)
+    {
+        switch (ResolveBinaryTypeCode(f, s))
+        {
+            case TypeCode.Int32:
+                {
+                    var a = f.ToInt322();
+                    var b = s.ToInt322();
+
+                    var r = a & b;
+                    return new Int32Value(r);
+                }
+            case TypeCode.Int64:
+                {
+                    var a = f.ToInt642();
+                    var b = s.ToInt642();
+
+                    var r = a & b;
+                    return new Int64Value(r);
+                }
+            case TypeCode.Single:
+                {
+                    var r = IntPtr.Size == 4 ? float.NaN : 0f;
+                    return new FloatValue(r);
+                }
+            case TypeCode.Double:
+                {
+                    var r = IntPtr.Size == 4 ? double.NaN : 0d;
+                    return new DoubleValue(r);
+                }
+            default:
+                throw new InvalidOperationException();
+        }
+    }
+
+    // comparison
+
+    private int Compare(Operand f, Operand s, bool a, int r) // a = unsigned, r = result when no common type applies
+    {
+        var ft = f.GetTypeCode();
+        var st = s.GetTypeCode();
+
+        // Object operands are ordered only by null: a null second value ranks lower and a null
+        // first value ranks higher. Two non-null values that differ fall through, so the caller's
+        // r is returned.
+        if (ft == TypeCode.Object || st == TypeCode.Object)
+        {
+            var j = f.GetValue();
+            var d = s.GetValue();
+
+            if (j == d)
+            {
+                return 0;
+            }
+
+            if (d == null)
+            {
+                return 1;
+            }
+
+            if (j == null)
+            {
+                return -1;
+            }
+        }
+        else if (ft == TypeCode.Double || st == TypeCode.Double)
+        {
+            var j = f.ToDouble();
+            var d = s.ToDouble();
+            // Double.CompareTo treats NaN as equal to NaN and lower than any number, so no
+            // exception arises here.
+            r = j.CompareTo(d);
+        }
+        else if (ft == TypeCode.Single || st == TypeCode.Single)
+        {
+            var j = f.ToSingle();
+            var d = s.ToSingle();
+            r = j.CompareTo(d);
+        }
+        else if (ft == TypeCode.Int64 || st == TypeCode.Int64)
+        {
+            // When a is set, both values are compared as unsigned at the chosen width.
+            if (a)
+            {
+                ulong j = f.ToUInt64();
+                ulong d = s.ToUInt64();
+                r = j.CompareTo(d);
+            }
+            else
+            {
+                var j = f.ToInt642();
+                var d = s.ToInt642();
+                r = j.CompareTo(d);
+            }
+        }
+        else if (ft == TypeCode.Int32 || st == TypeCode.Int32)
+        {
+            if (a)
+            {
+                uint j = f.ToUInt32();
+                uint d = s.ToUInt32();
+                r = j.CompareTo(d);
+            }
+            else
+            {
+                var j = f.ToInt322();
+                var d = s.ToInt322();
+                r = j.CompareTo(d);
+            }
+        }
+
+        // CompareTo may return any magnitude, so the result is clamped to -1, 0 or 1; for example,
+        // 5 becomes 1.
+        if (r >= 1)
+        {
+            r = 0 + 1;
+        }
+
+        if (r <= -1)
+        {
+            r = -1;
+        }
+        return r;
+    }
+
+    // Bitwise complement
+
+    private Operand OnesComplement(Operand f)
+    {
+        // Only Int32 and Int64 have a complement. Every other type throws.
+        switch (f.GetTypeCode())
+        {
+            case TypeCode.Int32:
+                {
+                    var a = f.ToInt322();
+                    var b = ~a;
+                    return new Int32Value(b);
+                }
+            case TypeCode.Int64:
+                {
+                    var a = f.ToInt642();
+                    var b = ~a;
+                    return new Int64Value(b);
+                }
+        }
+
+        throw new InvalidOperationException();
+    }
+
+    // Arithmetic negation
+
+    private Operand Negate(Operand f)
+    {
+        switch (f.GetTypeCode())
+        {
+            case TypeCode.Int32:
+                {
+                    var a = f.ToInt322();
+                    // In an unchecked context, negating int.MinValue yields int.MinValue again.
+                    var b = -a;
+                    return new Int32Value(b);
+                }
+            case TypeCode.Int64:
+                {
+                    var a = f.ToInt642();
+                    var b = -a;
+                    return new Int64Value(b);
+                }
+            case TypeCode.Double:
+                {
+                    var a = f.ToDouble();
+                    var r = -a;
+                    return new DoubleValue(r);
+                }
+            case TypeCode.Single:
+                {
+                    var a = f.ToSingle();
+                    var r = -a;
+                    return new FloatValue(r);
+                }
+        }
+
+        throw new InvalidOperationException();
+    }
+
+    // Right shift, logical when unsigned
+
+    private Operand ShiftRight(Operand f, Operand s, bool r)
+    {
+        {
+            // Only the left operand's type selects the width. The count is always read as Int32.
+            switch (f.GetTypeCode())
+            {
+                case TypeCode.Int32:
+                    {
+                        if (r)
+                        {
+                            var p = f.ToUInt32();
+                            // The count is masked to 5 bits, so a shift of 33 acts as a shift of
+                            // 1.
+                            var n = s.ToInt322() & 0x1F;
+                            var ret = (int)(p >> n);
+                            return new Int32Value(ret);
+                        }
+                        else
+                        {
+                            var a = f.ToInt322();
+                            var y = a >> (s.ToInt322() & 0x1F);
+                            return new Int32Value(y);
+                        }
+                    }
+                case TypeCode.Int64:
+                    {
+                        if (r)
+                        {
+                            var p = f.ToUInt64();
+                            // For 64-bit values, six bits of the count are kept, giving a range of
+                            // 0 to 63.
+                            var n = s.ToInt322() & 0x3F;
+                            return new Int64Value((long)(p >> n));
+                        }
+                        else
+                        {
+                            var a = f.ToInt642();
+                            var z = a >> (s.ToInt322() & 0x3F);
+                            return new Int64Value(z);
+                        }
+                    }
+            }
+        }
+
+        throw new InvalidOperationException();
+    }
+
+    // Left shift
+
+    private Operand ShiftLeft(Operand f, Operand s)
+    {
+        switch (f.GetTypeCode())
+        {
+            case TypeCode.Int32:
+                {
+                    var a = f.ToInt322();
+                    var b = s.ToInt322();
+                    return new Int32Value(a << (b & 0x1F));
+                }
+            case TypeCode.Int64:
+                {
+                    var a = f.ToInt642();
+                    var b = s.ToInt322();
+                    return new Int64Value(a << (b & 0x3F));
+                }
+        }
+
+        throw new InvalidOperationException();
+    }
+}
