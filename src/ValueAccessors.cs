@@ -1,7 +1,44 @@
 using System;
+using System.Reflection.Emit;
 
 public partial class ValueAccessors
 {
+    // Evaluates one operation on its operands; neg and not use left alone.
+
+    public Operand Evaluate(OpCode opCode, Operand left, Operand right)
+    {
+        switch (opCode.Name)
+        {
+            case "sub": return this.Subtract(left, right, false, false);
+            case "sub.ovf": return this.Subtract(left, right, true, false);
+            case "sub.ovf.un": return this.Subtract(left, right, true, true);
+            case "mul": return this.Multiply(left, right, false, false);
+            case "mul.ovf": return this.Multiply(left, right, true, false);
+            case "mul.ovf.un": return this.Multiply(left, right, true, true);
+            case "div": return this.Divide(left, right, false);
+            case "div.un": return this.Divide(left, right, true);
+            case "rem": return this.Remainder(left, right, false);
+            case "rem.un": return this.Remainder(left, right, true);
+            case "and": return this.And(left, right);
+            case "or": return this.Or(left, right);
+            case "xor": return this.Xor(left, right);
+            case "not": return this.OnesComplement(left);
+            case "neg": return this.Negate(left);
+            case "shl": return this.ShiftLeft(left, right);
+            case "shr": return this.ShiftRight(left, right, false);
+            case "shr.un": return this.ShiftRight(left, right, true);
+            // A comparison gives 1 or 0. The .un forms count a pair that cannot be ordered as
+            // true, and ceq counts it unequal.
+            case "ceq": return new Int32Value(this.Compare(left, right, false, 1) == 0 ? 1 : 0);
+            case "cgt": return new Int32Value(this.Compare(left, right, false, 0) == 1 ? 1 : 0);
+            case "cgt.un": return new Int32Value(this.Compare(left, right, true, 1) == 1 ? 1 : 0);
+            case "clt": return new Int32Value(this.Compare(left, right, false, 0) == -1 ? 1 : 0);
+            case "clt.un": return new Int32Value(this.Compare(left, right, true, -1) == -1 ? 1 : 0);
+            default:
+                throw new InvalidOperationException();
+        }
+    }
+
     // Bitwise exclusive or
 
     private Operand Xor(Operand f, Operand s)
@@ -202,6 +239,53 @@ public partial class ValueAccessors
             r = -1;
         }
         return r;
+    }
+
+    // The type code that a binary operation runs at, in the order that Compare uses
+
+    private TypeCode ResolveBinaryTypeCode(Operand f, Operand s)
+    {
+        var ft = f.GetTypeCode();
+        var st = s.GetTypeCode();
+
+        if (ft == st)
+        {
+            return ft;
+        }
+
+        // Object leads, so that the operations' default cases throw.
+        if (ft == TypeCode.Object || st == TypeCode.Object)
+        {
+            return TypeCode.Object;
+        }
+
+        if (ft == TypeCode.Double || st == TypeCode.Double)
+        {
+            return TypeCode.Double;
+        }
+
+        if (ft == TypeCode.Single || st == TypeCode.Single)
+        {
+            return TypeCode.Single;
+        }
+
+        // A pointer carries UInt32 or UInt64, its width.
+        if (ft == TypeCode.UInt32 || ft == TypeCode.UInt64)
+        {
+            return ft;
+        }
+
+        if (st == TypeCode.UInt32 || st == TypeCode.UInt64)
+        {
+            return st;
+        }
+
+        if (ft == TypeCode.Int64 || st == TypeCode.Int64)
+        {
+            return TypeCode.Int64;
+        }
+
+        return TypeCode.Int32;
     }
 
     // Bitwise complement
