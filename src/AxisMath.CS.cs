@@ -144,7 +144,7 @@ public partial class ValueAccessors
             case TypeCode.Single: {
                 float a = (isUnsigned ? left.Normalize() : left).ToSingle();
                 float b = (isUnsigned ? right.Normalize() : right).ToSingle();
-                return new DoubleValue(a * b);
+                return new FloatValue(a * b);
             }
             case TypeCode.Double: {
                 double a = (isUnsigned ? left.Normalize() : left).ToDouble();

@@ -39,6 +39,7 @@ public class ValueAccessorsTests
         AssertValue(TypeCode.Int32, 42, Run(OpCodes.Mul, new Int32Value(6), new Int32Value(7)));
         Assert.Throws<OverflowException>(() => Run(OpCodes.Mul_Ovf, new Int32Value(int.MaxValue), new Int32Value(2)));
         AssertValue(TypeCode.Double, 3.0, Run(OpCodes.Mul, new DoubleValue(1.5), new Int32Value(2)));
+        AssertValue(TypeCode.Single, 3f, Run(OpCodes.Mul, new FloatValue(1.5f), new FloatValue(2f)));
     }
 
     [Fact]
