@@ -19,12 +19,12 @@ public class FloatValue : Operand
         return this.value;
     }
 
-    public override int ToInt322()
+    public override int ToInt32()
     {
         return (int)this.value;
     }
 
-    public override long ToInt642()
+    public override long ToInt64()
     {
         return (long)this.value;
     }

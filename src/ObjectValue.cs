@@ -21,12 +21,12 @@ public class ObjectValue : Operand
         return this.value;
     }
 
-    public override int ToInt322()
+    public override int ToInt32()
     {
         throw new InvalidCastException();
     }
 
-    public override long ToInt642()
+    public override long ToInt64()
     {
         throw new InvalidCastException();
     }

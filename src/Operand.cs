@@ -8,9 +8,9 @@ public abstract class Operand
 
     public abstract object GetValue();
 
-    public abstract int ToInt322();
+    public abstract int ToInt32();
 
-    public abstract long ToInt642();
+    public abstract long ToInt64();
 
     public abstract uint ToUInt32();
 

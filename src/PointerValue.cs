@@ -35,12 +35,12 @@ public class PointerValue : Operand
         return (ulong)Pointer.Unbox(this.boxed);
     }
 
-    public override int ToInt322()
+    public override int ToInt32()
     {
         return (int)this.Address();
     }
 
-    public override long ToInt642()
+    public override long ToInt64()
     {
         return (long)this.Address();
     }

@@ -22,8 +22,8 @@ public partial class ValueAccessors
                     result = (int)difference;
                 }
                 else {
-                    int a = left.ToInt322();
-                    int b = right.ToInt322();
+                    int a = left.ToInt32();
+                    int b = right.ToInt32();
                     result = checkOverflow ? checked(a - b) : a - b;
                 }
                 return new Int32Value(result);
@@ -39,8 +39,8 @@ public partial class ValueAccessors
                     result = (long)difference;
                 }
                 else {
-                    long a = left.ToInt642();
-                    long b = right.ToInt642();
+                    long a = left.ToInt64();
+                    long b = right.ToInt64();
                     result = checkOverflow ? checked(a - b) : a - b;
                 }
                 return new Int64Value(result);
@@ -66,8 +66,8 @@ public partial class ValueAccessors
                     offset = (int)difference;
                 }
                 else {
-                    int a = left.ToInt322();
-                    int b = right.ToInt322();
+                    int a = left.ToInt32();
+                    int b = right.ToInt32();
                     offset = checkOverflow ? checked(a - b) : a - b;
                 }
                 // The pointer operand is whichever side carries the resolved type code. If left's
@@ -92,8 +92,8 @@ public partial class ValueAccessors
                     offset = (long)difference;
                 }
                 else {
-                    long a = left.ToInt642();
-                    long b = right.ToInt642();
+                    long a = left.ToInt64();
+                    long b = right.ToInt64();
                     offset = checkOverflow ? checked(a - b) : a - b;
                 }
                 PointerValue pointer = (PointerValue)(left.GetTypeCode() != typeCode ? right : left);
@@ -120,8 +120,8 @@ public partial class ValueAccessors
                     result = (int)product;
                 }
                 else {
-                    int a = left.ToInt322();
-                    int b = right.ToInt322();
+                    int a = left.ToInt32();
+                    int b = right.ToInt32();
                     result = checkOverflow ? checked(a * b) : a * b;
                 }
                 return new Int32Value(result);
@@ -135,8 +135,8 @@ public partial class ValueAccessors
                     result = (long)product;
                 }
                 else {
-                    long a = left.ToInt642();
-                    long b = right.ToInt642();
+                    long a = left.ToInt64();
+                    long b = right.ToInt64();
                     result = checkOverflow ? checked(a * b) : a * b;
                 }
                 return new Int64Value(result);
@@ -172,8 +172,8 @@ public partial class ValueAccessors
                     result = (int)(a / b);
                 }
                 else {
-                    int a = left.ToInt322();
-                    int b = right.ToInt322();
+                    int a = left.ToInt32();
+                    int b = right.ToInt32();
                     // A zero divisor throws DivideByZeroException, and int.MinValue / -1 throws
                     // OverflowException. The quotient truncates toward zero: -7 / 2 is -3.
                     result = a / b;
@@ -188,8 +188,8 @@ public partial class ValueAccessors
                     result = (long)(a / b);
                 }
                 else {
-                    long a = left.ToInt642();
-                    long b = right.ToInt642();
+                    long a = left.ToInt64();
+                    long b = right.ToInt64();
                     result = a / b;
                 }
                 return new Int64Value(result);
@@ -223,8 +223,8 @@ public partial class ValueAccessors
                     uint b = right.ToUInt32();
                     return new Int32Value((int)(a % b));
                 }
-                int x = left.ToInt322();
-                int y = right.ToInt322();
+                int x = left.ToInt32();
+                int y = right.ToInt32();
                 // The result takes the dividend's sign: -7 % 3 is -1. A zero divisor throws
                 // DivideByZeroException, and int.MinValue % -1 throws OverflowException.
                 return new Int32Value(x % y);
@@ -235,8 +235,8 @@ public partial class ValueAccessors
                     ulong b = right.ToUInt64();
                     return new Int64Value((long)(a % b));
                 }
-                long x = left.ToInt642();
-                long y = right.ToInt642();
+                long x = left.ToInt64();
+                long y = right.ToInt64();
                 return new Int64Value(x % y);
             }
             default:

@@ -47,16 +47,16 @@ public partial class ValueAccessors
         {
             case TypeCode.Int32:
                 {
-                    var a = f.ToInt322();
-                    var b = s.ToInt322();
+                    var a = f.ToInt32();
+                    var b = s.ToInt32();
 
                     var r = a ^ b;
                     return new Int32Value(r);
                 }
             case TypeCode.Int64:
                 {
-                    var a = f.ToInt642();
-                    var b = s.ToInt642();
+                    var a = f.ToInt64();
+                    var b = s.ToInt64();
 
                     var r = a ^ b;
                     return new Int64Value(r);
@@ -87,16 +87,16 @@ public partial class ValueAccessors
         {
             case TypeCode.Int32:
                 {
-                    var a = f.ToInt322();
-                    var b = s.ToInt322();
+                    var a = f.ToInt32();
+                    var b = s.ToInt32();
 
                     var r = a | b;
                     return new Int32Value(r);
                 }
             case TypeCode.Int64:
                 {
-                    var a = f.ToInt642();
-                    var b = s.ToInt642();
+                    var a = f.ToInt64();
+                    var b = s.ToInt64();
 
                     var r = a | b;
                     return new Int64Value(r);
@@ -122,16 +122,16 @@ public partial class ValueAccessors
         {
             case TypeCode.Int32:
                 {
-                    var a = f.ToInt322();
-                    var b = s.ToInt322();
+                    var a = f.ToInt32();
+                    var b = s.ToInt32();
 
                     var r = a & b;
                     return new Int32Value(r);
                 }
             case TypeCode.Int64:
                 {
-                    var a = f.ToInt642();
-                    var b = s.ToInt642();
+                    var a = f.ToInt64();
+                    var b = s.ToInt64();
 
                     var r = a & b;
                     return new Int64Value(r);
@@ -206,8 +206,8 @@ public partial class ValueAccessors
             }
             else
             {
-                var j = f.ToInt642();
-                var d = s.ToInt642();
+                var j = f.ToInt64();
+                var d = s.ToInt64();
                 r = j.CompareTo(d);
             }
         }
@@ -221,8 +221,8 @@ public partial class ValueAccessors
             }
             else
             {
-                var j = f.ToInt322();
-                var d = s.ToInt322();
+                var j = f.ToInt32();
+                var d = s.ToInt32();
                 r = j.CompareTo(d);
             }
         }
@@ -297,13 +297,13 @@ public partial class ValueAccessors
         {
             case TypeCode.Int32:
                 {
-                    var a = f.ToInt322();
+                    var a = f.ToInt32();
                     var b = ~a;
                     return new Int32Value(b);
                 }
             case TypeCode.Int64:
                 {
-                    var a = f.ToInt642();
+                    var a = f.ToInt64();
                     var b = ~a;
                     return new Int64Value(b);
                 }
@@ -320,14 +320,14 @@ public partial class ValueAccessors
         {
             case TypeCode.Int32:
                 {
-                    var a = f.ToInt322();
+                    var a = f.ToInt32();
                     // In an unchecked context, negating int.MinValue yields int.MinValue again.
                     var b = -a;
                     return new Int32Value(b);
                 }
             case TypeCode.Int64:
                 {
-                    var a = f.ToInt642();
+                    var a = f.ToInt64();
                     var b = -a;
                     return new Int64Value(b);
                 }
@@ -363,14 +363,14 @@ public partial class ValueAccessors
                             var p = f.ToUInt32();
                             // The count is masked to 5 bits, so a shift of 33 acts as a shift of
                             // 1.
-                            var n = s.ToInt322() & 0x1F;
+                            var n = s.ToInt32() & 0x1F;
                             var ret = (int)(p >> n);
                             return new Int32Value(ret);
                         }
                         else
                         {
-                            var a = f.ToInt322();
-                            var y = a >> (s.ToInt322() & 0x1F);
+                            var a = f.ToInt32();
+                            var y = a >> (s.ToInt32() & 0x1F);
                             return new Int32Value(y);
                         }
                     }
@@ -381,13 +381,13 @@ public partial class ValueAccessors
                             var p = f.ToUInt64();
                             // For 64-bit values, six bits of the count are kept, giving a range of
                             // 0 to 63.
-                            var n = s.ToInt322() & 0x3F;
+                            var n = s.ToInt32() & 0x3F;
                             return new Int64Value((long)(p >> n));
                         }
                         else
                         {
-                            var a = f.ToInt642();
-                            var z = a >> (s.ToInt322() & 0x3F);
+                            var a = f.ToInt64();
+                            var z = a >> (s.ToInt32() & 0x3F);
                             return new Int64Value(z);
                         }
                     }
@@ -405,14 +405,14 @@ public partial class ValueAccessors
         {
             case TypeCode.Int32:
                 {
-                    var a = f.ToInt322();
-                    var b = s.ToInt322();
+                    var a = f.ToInt32();
+                    var b = s.ToInt32();
                     return new Int32Value(a << (b & 0x1F));
                 }
             case TypeCode.Int64:
                 {
-                    var a = f.ToInt642();
-                    var b = s.ToInt322();
+                    var a = f.ToInt64();
+                    var b = s.ToInt32();
                     return new Int64Value(a << (b & 0x3F));
                 }
         }
