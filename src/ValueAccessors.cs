@@ -350,7 +350,7 @@ public partial class ValueAccessors
 
     // Right shift, logical when unsigned
 
-    private Operand ShiftRight(Operand f, Operand s, bool r)
+    private Operand ShiftRight(Operand f, Operand s, bool isUnsigned)
     {
         {
             // Only the left operand's type selects the width. The count is always read as Int32.
@@ -358,7 +358,7 @@ public partial class ValueAccessors
             {
                 case TypeCode.Int32:
                     {
-                        if (r)
+                        if (isUnsigned)
                         {
                             var p = f.ToUInt32();
                             // The count is masked to 5 bits, so a shift of 33 acts as a shift of
@@ -376,7 +376,7 @@ public partial class ValueAccessors
                     }
                 case TypeCode.Int64:
                     {
-                        if (r)
+                        if (isUnsigned)
                         {
                             var p = f.ToUInt64();
                             // For 64-bit values, six bits of the count are kept, giving a range of
